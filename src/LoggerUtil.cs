@@ -99,9 +99,7 @@ namespace ElroRia.SimpleLogger {
             for (var i = 0; i < Enum.GetValues(typeof(LoggerTags)).Length; i++) {
                 var mask = (LoggerTags) (1 << i);
                 if ((mask & pTag) != 0) {
-                    var number = (int) mask;
-
-                    if (colorDict.TryGetValue(number, out var clr)) {
+                    if (colorDict.TryGetValue((int) mask, out var clr)) {
                         return ColorUtility.ToHtmlStringRGBA(clr);
                     }
                 }
